@@ -139,7 +139,7 @@ namespace UnityEngine
         public static int Range(int minInclusive, int maxExclusive) => minInclusive < maxExclusive ? source.Next(minInclusive, maxExclusive) : minInclusive;
 
         /// <summary>The maximum is included.</summary>
-        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * source.Next(0x1000001) / 0x1000000f;
+        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * (float)(source.Next(16777217) / 16777216.0);
     }
 
     public struct Keyframe

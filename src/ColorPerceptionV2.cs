@@ -22,11 +22,9 @@ public class ColorPerceptionV2
 
     private static Vector3 RgbToXyz(Color color)
     {
-        // Unity Color channels are already 0..1, so dividing by 255 shrinks them to at most about
-        // 0.004, which always takes the linear branch of PivotRgb.
-        float r = PivotRgb(color.r / 255);
-        float g = PivotRgb(color.g / 255);
-        float b = PivotRgb(color.b / 255);
+        float r = PivotRgb(color.r);
+        float g = PivotRgb(color.g);
+        float b = PivotRgb(color.b);
 
         // Linear sRGB to XYZ matrix for a D65 white point; white (1,1,1) gives y = 1.
         float x = r * 0.4124564f + g * 0.3575761f + b * 0.1804375f;

@@ -23,4 +23,11 @@ public class ColorTests
         Assert.Equal(100, Colors.CalculateDeltaE(new Color(1, 1, 1), new Color(0, 0, 0)), 1);
         Assert.Equal(Colors.CalculateDeltaE(Orange, Blue), Colors.CalculateDeltaE(Blue, Orange), 9);
     }
+
+    [Fact]
+    public void ColorPerceptionV2GivesTheLabDistance()
+    {
+        Assert.Equal(0, ColorPerceptionV2.GetPerceptualDifference(Orange, Orange), 3);
+        Assert.Equal(100, ColorPerceptionV2.GetPerceptualDifference(new Color(1, 1, 1), new Color(0, 0, 0)), 1);
+    }
 }

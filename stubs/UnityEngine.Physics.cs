@@ -13,8 +13,7 @@ namespace UnityEngine
         FreezePositionZ = 1,
         FreezeRotationX = 2,
         FreezeRotationY = 4,
-        FreezeRotationZ = 8,
-        FreezeRotation = FreezeRotationX | FreezeRotationY | FreezeRotationZ
+        FreezeRotation = 8
     }
 
     public enum ForceMode

@@ -56,6 +56,7 @@ public class Bottle : GrabbableObject
     private void ResetPosition()
     {
         rb.angularVelocity = Vector3.zero;
+        rb.linearVelocity = Vector3.zero;
         transform.position = initialPosition;
         transform.rotation = initialRotation;
     }

@@ -56,8 +56,9 @@ public class HandleObjects : MonoBehaviour
     void Update()
     {
         if (SessionManager.instance.GameState != GameStates.Playing) return;
-        // Clicks over UI are ignored so buttons never grab or drop bottles.
-        if(EventSystem.current.IsPointerOverGameObject()) return;
+        // Clicks over UI are ignored so buttons never grab bottles; a held bottle still follows the
+        // pointer there and is let go on release.
+        if(EventSystem.current.IsPointerOverGameObject() && grabbedGameobject == null) return;
 
         // Cached here because FixedUpdate reads it and may run zero or several times per frame.
         mousePosition = Input.mousePosition;

@@ -73,7 +73,7 @@ namespace UnityEngine.EventSystems
 
         private void Awake() => current = this;
 
-        public bool IsPointerOverGameObject() => false;
+        public bool IsPointerOverGameObject() => EngineHost.PointerOverUI;
     }
 }
 

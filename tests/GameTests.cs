@@ -16,6 +16,7 @@ public class GameTests
         SceneManager.LoadScene(0);
         EngineHost.SetButton(0, false);
         EngineHost.SetButton(1, false);
+        EngineHost.PointerOverUI = false;
         EngineHost.RunFrames(1);
         Console.SetOut(output);
     }
@@ -122,6 +123,12 @@ public class GameTests
         Run("mouse 160 114", "down 0", "mouse 170 150", "up 0", "wait 0.3");
         Assert.Equal(0, Bar.bottles[1].transform.position.z);
         Assert.Equal(-2.5f, Bar.bottles[1].transform.position.y, 3);
+
+        Run("mouse 220 114", "down 0", "mouse 400 300", "wait 0.1");
+        EngineHost.PointerOverUI = true;
+        Run("up 0", "mouse 600 300", "wait 0.1");
+        Assert.True(Cursor.visible);
+        Assert.Equal(0, Bar.bottles[2].transform.position.x, 3);
     }
 
     [Fact]

@@ -16,8 +16,7 @@ public class ColorPerceptionV2
     private static Vector3 RgbToLab(Color color)
     {
         Vector3 xyz = RgbToXyz(color);
-        Vector3 lab = XyzToLab(xyz);
-        return lab;
+        return XyzToLab(xyz);
     }
 
     private static Vector3 RgbToXyz(Color color)

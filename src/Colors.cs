@@ -71,7 +71,6 @@ public static class Colors
         double deltaA = (labx[1] - laby[1]) * (labx[1] - laby[1]);
         double deltaB = (labx[2] - laby[2]) * (labx[2] - laby[2]);
         // Example: Lab (50,0,0) against (53,4,0) gives sqrt(9 + 16 + 0) = 5.
-        double C = Math.Sqrt(deltaL + deltaA + deltaB);    //Use CIE 1976
-        return C;
+        return Math.Sqrt(deltaL + deltaA + deltaB);    //Use CIE 1976
     }
 }
